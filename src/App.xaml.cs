@@ -4,7 +4,6 @@
  */
 using System.Globalization;
 using System.Windows;
-using WPFLocalization;
 
 namespace mileto
 {
@@ -12,15 +11,8 @@ namespace mileto
     {
         private void Application_Startup(object sender, StartupEventArgs e)
         {
-            LocalizationManager.UICulture = CultureInfo.CurrentUICulture;
-
             AppStatus status = new AppStatus();
-            status.ciUILanguage = LocalizationManager.UICulture;
-            // The lists must be filled before the defaults, which scan them.
-            status.FillOptionsListsWithTranslatedStrings();
-            status.SetDefaultFolderForConvertedFiles();
-            status.SetDefaultOCRLanguage();
-            status.SetDefaultAnnotationLanguage();
+            status.Start(CultureInfo.CurrentUICulture);
 
             status.mainWindow = new MainWindow(status);
             status.mainWindow.Show();

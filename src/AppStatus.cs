@@ -267,6 +267,20 @@ namespace mileto
 
 
         /// <summary>
+        /// The program's start: sets the UI language, then fills the option lists and the defaults
+        /// in it. The lists must be filled before the defaults, which scan them.
+        /// </summary>
+        public void Start(CultureInfo ciUICulture)
+        {
+            WPFLocalization.LocalizationManager.UICulture = ciUICulture;
+            ciUILanguage = ciUICulture;
+            FillOptionsListsWithTranslatedStrings();
+            SetDefaultFolderForConvertedFiles();
+            SetDefaultOCRLanguage();
+            SetDefaultAnnotationLanguage();
+        }
+
+        /// <summary>
         /// Clears each list before adding, so calling this again, for example after switching the
         /// UI language, rebuilds the lists in the new language without duplicates. The index fields
         /// are left unchanged, so they keep pointing at the same positions.

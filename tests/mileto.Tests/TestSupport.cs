@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Text;
 using System.Threading;
 using mileto;
-using WPFLocalization;
 
 namespace mileto.Tests
 {
@@ -45,17 +44,12 @@ namespace mileto.Tests
     public static class TestSupport
     {
         /// <summary>
-        /// The AppStatus as App.Application_Startup builds it, for the given UI culture.
+        /// The AppStatus as the program's start builds it, for the given UI culture.
         /// </summary>
         public static AppStatus StartedStatus(string sUICulture)
         {
-            LocalizationManager.UICulture = new CultureInfo(sUICulture);
             AppStatus status = new AppStatus();
-            status.ciUILanguage = LocalizationManager.UICulture;
-            status.FillOptionsListsWithTranslatedStrings();
-            status.SetDefaultFolderForConvertedFiles();
-            status.SetDefaultOCRLanguage();
-            status.SetDefaultAnnotationLanguage();
+            status.Start(new CultureInfo(sUICulture));
             return status;
         }
 
