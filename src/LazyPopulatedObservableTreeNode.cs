@@ -99,18 +99,19 @@ namespace mileto
         }
 
         /// <summary>
-        /// Expands every node on the way down to the node of Target and selects that node, which is
-        /// returned; null when the tree holds no such node. Only children whose item equals Target
-        /// or may contain it are searched.
+        /// Expands every node on the way down to the node of Target, that node included, and selects
+        /// it; it is returned, or null when the tree holds no such node. Only children whose item
+        /// equals Target or may contain it are searched. A Target equal to this node's item still
+        /// expands this node, so a tree opened at its top lists the real children.
         /// </summary>
         public LazyPopulatedObservableTreeNode<T> ExpandToNode(T Target)
         {
+            IsExpanded = true;
             if (_item.CompareTo(Target) == 0)
             {
                 IsSelected = true;
                 return this;
             }
-            IsExpanded = true;
             foreach (LazyPopulatedObservableTreeNode<T> child in new List<LazyPopulatedObservableTreeNode<T>>(_children))
             {
                 ISearchableTreeNodeItem searchable = child.Item as ISearchableTreeNodeItem;

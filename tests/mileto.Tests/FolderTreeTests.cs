@@ -90,6 +90,13 @@ namespace mileto.Tests
                 Assert.True(found.IsSelected);
                 Assert.True(root.IsExpanded);
                 Assert.Null(Node(temp.Path).ExpandToNode(new FileSystemObject(Path.Combine(temp.Path, "x", "missing"))));
+
+                LazyPopulatedObservableTreeNode<FileSystemObject> top =
+                    new LazyPopulatedObservableTreeNode<FileSystemObject>(FileSystemObject.Root, new ObservableTreePopulator_Folders("Retrieving.."));
+                Assert.Same(top, top.ExpandToNode(new FileSystemObject("")));
+                Assert.True(top.IsSelected);
+                Assert.NotEmpty(top.Children);
+                Assert.DoesNotContain(top.Children, c => c.Item.IsTemporary);
             }
         }
 
