@@ -91,8 +91,7 @@ namespace mileto.Tests
                 Assert.True(root.IsExpanded);
                 Assert.Null(Node(temp.Path).ExpandToNode(new FileSystemObject(Path.Combine(temp.Path, "x", "missing"))));
 
-                LazyPopulatedObservableTreeNode<FileSystemObject> top =
-                    new LazyPopulatedObservableTreeNode<FileSystemObject>(FileSystemObject.Root, new ObservableTreePopulator_Folders("Retrieving.."));
+                LazyPopulatedObservableTreeNode<FileSystemObject> top = Node("");
                 Assert.Same(top, top.ExpandToNode(new FileSystemObject("")));
                 Assert.True(top.IsSelected);
                 Assert.NotEmpty(top.Children);
