@@ -64,14 +64,17 @@ namespace mileto
 
         /// <summary>
         /// sPath is the part of the path still to be placed at this level, and sFullPath is the
-        /// whole absolute path. sPath must start with its first component followed by one
-        /// separator. Example: "C:\a\b.max" gives the folder key "C:\" at the top level, then
+        /// whole absolute path. After any leading separators, sPath must start with its first
+        /// component followed by one separator. Example: "C:\a\b.max" gives the folder key "C:\" at the top level, then
         /// "C:\a" one level down, then a file entry "b.max" keyed by the full path.
         /// </summary>
         private void AddNewFileWithFullPath(string sPath, string sFullPath)
         {
             char[] separator = { System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar };
             string[] components = sPath.Split(separator, System.StringSplitOptions.RemoveEmptyEntries);
+            // Leading separators, as in a "\\server\share" path, are skipped by the split, so the
+            // cut positions below count them in.
+            int iLeadingSeparators = sPath.Length - sPath.TrimStart(separator).Length;
             // A single remaining component is the file itself.
             if (components.Length == 1)
             {
@@ -98,8 +101,8 @@ namespace mileto
             else
             {
                 // Cuts the full path just after this component. For "C:\a\b.max" at the top level
-                // this is 10 - (10 - 2) = 2 characters, giving "C:".
-                string sDirPath = sFullPath.Substring(0, sFullPath.Length - (sPath.Length - components[0].Length));
+                // this is 10 - (10 - 0 - 2) = 2 characters, giving "C:".
+                string sDirPath = sFullPath.Substring(0, sFullPath.Length - (sPath.Length - iLeadingSeparators - components[0].Length));
                 // A bare drive such as "C:" gets a backslash so the folder key reads as the drive
                 // root.
                 if (sDirPath.Length == 2 && sDirPath[1] == ':')
@@ -124,7 +127,7 @@ namespace mileto
                 }
                 // Drops the first component and its separator, for example "C:\a\b.max" becomes
                 // "a\b.max".
-                dir.Items.AddNewFileWithFullPath(sPath.Substring(components[0].Length + 1), sFullPath);
+                dir.Items.AddNewFileWithFullPath(sPath.Substring(iLeadingSeparators + components[0].Length + 1), sFullPath);
             }
         }
 
@@ -252,6 +255,7 @@ namespace mileto
         {
             char[] separator = { System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar };
             string[] components = sPath.Split(separator, System.StringSplitOptions.RemoveEmptyEntries);
+            int iLeadingSeparators = sPath.Length - sPath.TrimStart(separator).Length;
             if (components.Length == 1)
             {
                 foreach (ProcessableItem item in Items)
@@ -266,13 +270,13 @@ namespace mileto
             }
             else
             {
-                string sDirPath = sFullPath.Substring(0, sFullPath.Length - (sPath.Length - components[0].Length));
+                string sDirPath = sFullPath.Substring(0, sFullPath.Length - (sPath.Length - iLeadingSeparators - components[0].Length));
                 if (sDirPath.Length == 2 && sDirPath[1] == ':')
                     sDirPath = sDirPath + '\\';
                 foreach (ProcessableItem item in Items)
                     if (item.FullPath == sDirPath)
                     {
-                        item.Items.RemoveItemWithFullPath(sPath.Substring(components[0].Length + 1), sFullPath);
+                        item.Items.RemoveItemWithFullPath(sPath.Substring(iLeadingSeparators + components[0].Length + 1), sFullPath);
                         // A folder emptied by the removal is dropped too, and this repeats one
                         // level up as each call returns.
                         if (item.Items.Count == 0)

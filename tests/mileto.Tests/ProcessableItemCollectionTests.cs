@@ -38,6 +38,8 @@ namespace mileto.Tests
                 Assert.Equal(2u, status.NumProcessableFiles);
                 ProcessableItem sub = Find(files, "sub");
                 Assert.Equal(1u, sub.NumLeafItems);
+                // A rooted path's leading separator is counted in, so the folder key is the folder's own path.
+                Assert.Equal(Path.Combine(temp.Path, "sub"), sub.FullPath);
                 Assert.Equal(b, sub.Items.Single().FullPath);
             }
         }
