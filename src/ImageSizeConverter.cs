@@ -1,6 +1,7 @@
 /*
  * Turns a bound ImageSource into a Rect at the origin sized to the image, for one-way WPF
- * bindings; converting back throws NotSupportedException.
+ * bindings; a null source gives DependencyProperty.UnsetValue, and converting back throws
+ * NotSupportedException.
  */
 using System;
 using System.Windows;
@@ -17,6 +18,9 @@ namespace mileto
             //value is a bitmapSource
             //height and width needed
             ImageSource imgSrc = (ImageSource)value;
+            // No image yet, so the binding falls back to its default.
+            if (imgSrc == null)
+                return DependencyProperty.UnsetValue;
             // Width and Height are in device-independent units, so a bitmap 192 pixels wide at 192
             // DPI yields a width of 96.
             return new Rect(0, 0, imgSrc.Width, imgSrc.Height);
