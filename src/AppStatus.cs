@@ -449,8 +449,8 @@ namespace mileto
             try
             {
                 // Returns null rather than throwing when the subkey does not exist, which the null
-                // check below handles.
-                RegistryKey rkPaperPortSettings = Registry.LocalMachine.OpenSubKey("Software\\ScanSoft\\PaperPort\\Version");
+                // check below handles. An opened key is closed when the try block ends.
+                using RegistryKey rkPaperPortSettings = Registry.LocalMachine.OpenSubKey("Software\\ScanSoft\\PaperPort\\Version");
                 if (rkPaperPortSettings != null)
                 {
                     // A missing value yields the default 0 and so false. A value stored as a
