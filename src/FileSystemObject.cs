@@ -226,11 +226,13 @@ namespace mileto
             // Each notification builds new nodes for the affected paths, so a created subfolder
             // gets its own watcher, while a deleted or renamed-away path no longer exists and
             // becomes a file node with no watcher.
-            if (this.OnChildChanged != null)
+            // Read once, so a handler removed on another thread meanwhile can't leave it null.
+            ChildChangedDelegate onChildChanged = this.OnChildChanged;
+            if (onChildChanged != null)
             {
                 // Only renames pass a second node, the new name; the other three events pass null
                 // in its place.
-                OnChildChanged(
+                onChildChanged(
                     ChildChangeEvent.Renamed,
                     new FileSystemObject(e.OldFullPath),
                     new FileSystemObject(e.FullPath));
@@ -241,9 +243,10 @@ namespace mileto
                 object sender,
                 FileSystemEventArgs e)
         {
-            if (this.OnChildChanged != null)
+            ChildChangedDelegate onChildChanged = this.OnChildChanged;
+            if (onChildChanged != null)
             {
-                OnChildChanged(
+                onChildChanged(
                     ChildChangeEvent.Deleted,
                     new FileSystemObject(e.FullPath),
                     null);
@@ -254,9 +257,10 @@ namespace mileto
                 object sender,
                 FileSystemEventArgs e)
         {
-            if (this.OnChildChanged != null)
+            ChildChangedDelegate onChildChanged = this.OnChildChanged;
+            if (onChildChanged != null)
             {
-                OnChildChanged(
+                onChildChanged(
                     ChildChangeEvent.Created,
                     new FileSystemObject(e.FullPath),
                     null);
@@ -267,9 +271,10 @@ namespace mileto
                 object sender,
                 FileSystemEventArgs e)
         {
-            if (this.OnChildChanged != null)
+            ChildChangedDelegate onChildChanged = this.OnChildChanged;
+            if (onChildChanged != null)
             {
-                OnChildChanged(
+                onChildChanged(
                     ChildChangeEvent.Changed,
                     new FileSystemObject(e.FullPath),
                     null);
@@ -280,9 +285,9 @@ namespace mileto
         {
             if (obj is FileSystemObject)
             {
-                // string.CompareTo uses the current culture's rules, so the order can differ from
-                // a plain character-code comparison.
-                return FullPath.CompareTo((obj as FileSystemObject).FullPath);
+                // Uses the current culture's rules, so the order can differ from a plain
+                // character-code comparison; letter case is ignored, as in Windows paths.
+                return string.Compare(FullPath, (obj as FileSystemObject).FullPath, StringComparison.CurrentCultureIgnoreCase);
             }
             else
                 return -1;//shouldn't happen
@@ -323,9 +328,9 @@ namespace mileto
                 if (!myFullPath.EndsWith(new string(System.IO.Path.DirectorySeparatorChar, 1)))
                     myFullPath = myFullPath + System.IO.Path.DirectorySeparatorChar;
                 string possibleParentOrSame = (SubItem as FileSystemObject).FullPath;
-                // The prefix test is case-sensitive, and a non-drive folder does not match its own
-                // path, since that path lacks the trailing separator.
-                return possibleParentOrSame.StartsWith(myFullPath);
+                // The prefix test ignores letter case, as Windows paths do, and a non-drive folder
+                // does not match its own path, since that path lacks the trailing separator.
+                return possibleParentOrSame.StartsWith(myFullPath, StringComparison.OrdinalIgnoreCase);
             }
             return false;
         }
