@@ -65,8 +65,9 @@ namespace mileto
         /// <summary>
         /// sPath is the part of the path still to be placed at this level, and sFullPath is the
         /// whole absolute path. After any leading separators, sPath must start with its first
-        /// component followed by one separator. Example: "C:\a\b.max" gives the folder key "C:\" at the top level, then
-        /// "C:\a" one level down, then a file entry "b.max" keyed by the full path.
+        /// component followed by one separator. Example: "C:\a\b.max" gives the folder key "C:\"
+        /// at the top level, then "C:\a" one level down, then a file entry "b.max" keyed by the
+        /// full path.
         /// </summary>
         private void AddNewFileWithFullPath(string sPath, string sFullPath)
         {

@@ -12,7 +12,7 @@ namespace mileto.Tests
         {
             foreach (ProcessableItem item in items)
             {
-                if (Path.GetFileName(item.DisplayName) == sDisplayName)
+                if (item.DisplayName == sDisplayName)
                     return item;
                 ProcessableItem found = Find(item.Items, sDisplayName);
                 if (found != null)
@@ -55,7 +55,7 @@ namespace mileto.Tests
                 files.AddNewFile(temp.File("b.max", new byte[1]));
 
                 ProcessableItem folder = Find(files, Path.GetFileName(temp.Path));
-                Assert.Equal(new[] { "a.max", "b.max", "c.max" }, folder.Items.Select(i => Path.GetFileName(i.DisplayName)));
+                Assert.Equal(new[] { "a.max", "b.max", "c.max" }, folder.Items.Select(i => i.DisplayName));
             }
         }
 
