@@ -90,7 +90,7 @@ namespace mileto
         new public bool ShowDialog()
         {
             _selectedFolder = null;
-            if((bool?)base.ShowDialog() == true)
+            if(base.ShowDialog() == true)
                 return true;
             return false;
         }
